@@ -135,7 +135,7 @@ namespace DorbeTix.Movement {
 		}
 	
 		/* 
-		Moves forward application style, move direction is relative.
+		Moves forward application style, move direction is in world space.
 		Dependancies: none
 		Version: 1 
 		*/
@@ -148,7 +148,7 @@ namespace DorbeTix.Movement {
 			if (distanceToTarget <= stopDistance)
 				return true;
 			
-			transform.Translate(accelVel.normalized * acceleration * Time.deltaTime);
+			transform.Translate(accelVel.normalized * acceleration * Time.deltaTime, Space.World);
 			return false;
 		}
 
