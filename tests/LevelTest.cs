@@ -26,12 +26,21 @@ public abstract class LevelTest {
 	protected Animator Anim => player.charAnimate.animate;
 	protected inputOverride Control => player.overrideControl;
 	protected Vector3 Pos => player.transform.position;
+	protected Rigidbody Body => player.movementRigidbody;
 
 	/// <summary>Holds these keys, lets every other go, and runs that many seconds.</summary>
 	protected static void Hold(float seconds, params KeyCode[] keys) {
 		foreach (KeyCode key in Enum.GetValues(typeof(KeyCode)))
 			Input.SetKey(key, keys.Contains(key));
 		Host.Run((int)Math.Round(seconds / Time.fixedDeltaTime));
+	}
+
+	/// <summary>Runs frames, keys as they are, until done; fails after that many seconds.</summary>
+	protected static void Until(Func<bool> done, float seconds = 5) {
+		for (int frame = 0; !done(); frame++) {
+			Assert.True(frame < seconds / Time.fixedDeltaTime, "timed out");
+			Host.Step();
+		}
 	}
 
 	/// <summary>What Debug.Log wrote while the action ran.</summary>
