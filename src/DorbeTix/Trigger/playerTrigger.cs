@@ -161,11 +161,11 @@ namespace DorbeTix.Trigger
 			// look direction makes the sign relative to facing.
 			float swingSide = Mathf.Round (triggerRot.x) * lookDirection.x;
 
-			// Nearly vertical motion rounds to 0, so the previous side is kept; lastSwingSide is
-			// never updated here, so it stays 1.
+			// Nearly vertical motion rounds to 0, so the previous side is kept.
 			if (swingSide == 0) {
 				swingSide = lastSwingSide;
 			}
+			lastSwingSide = swingSide;
 
 			// Moving 5% of the way each call smooths the blend instead of snapping it.
 			float animSwingSide = Mathf.Lerp (character.charAnimate.animate.GetFloat ("swingSide"), swingSide, .05f);
@@ -576,8 +576,7 @@ namespace DorbeTix.Trigger
 				return;
 			}
 
-			// lineSize is never assigned here, so it stays 0 and both distance thresholds compare
-			// against 0.
+			// Both distance thresholds are fractions of the line's length, lineSize.
 			if (Mathf.Abs (Vector3.Distance (lineEnd.transform.position, attachPoint.transform.position)) > lineSize * dismountDistanceLeft) {
 				// The attach point moves along world -X regardless of which way lineStart and
 				// lineEnd run, and it uses the frame time.
@@ -672,8 +671,7 @@ namespace DorbeTix.Trigger
 		{
 			//The attach position is where the player will grab the line.
 			attachPoint.position = GetClosestPoint (lineStart.position, lineEnd.position, currentCollider.transform.position + offset);
-			// Clamps the attach point to an end of the line; with lineSize at 0 it snaps to the
-			// trigger's local origin.
+			// Clamps the attach point to an end of the line.
 			if (Vector3.Distance (transform.position, attachPoint.position) > lineSize / 2) {
 				if (attachPoint.localPosition.x < 0) {
 					attachPoint.localPosition = new Vector3 (-lineSize/2, 0, 0);
@@ -714,6 +712,7 @@ namespace DorbeTix.Trigger
 		/// Awake this instance.
 		/// </summary>
 		void Awake() {
+			lineSize = Vector3.Distance (lineStart.position, lineEnd.position);
 			if (!ropePiece) {
 				return;
 			}
