@@ -223,7 +223,7 @@ namespace DorbeTix.Trigger
 				hitDist = hit.distance;
 			}
 			
-			if(isPushing)
+			if(isPushing && !isKicking)
 			{
 				// Kicks once the gap goes past startKickGroundDistance plus the resting gap. With
 				// extents.y 0.5 and the defaults, that is 1 + 0.75 = 1.75.
