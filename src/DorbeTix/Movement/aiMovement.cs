@@ -32,7 +32,7 @@ namespace DorbeTix.Movement {
 				curDecel = airDecel;				
 			}
 
-			// This overwrites any direction set by a rotation trigger every frame.
+			// Rebuilt from the axis every frame; setBrotherRotation turns the companion itself.
 			direction = Vector3.right * virtualJoystickAxis;
 
 			moveDirection = transform.position + direction;
