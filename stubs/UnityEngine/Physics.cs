@@ -177,11 +177,13 @@ namespace UnityEngine
 				hitInfo = new RaycastHit { point = origin + d * near, normal = normal, distance = near, collider = c };
 				found = true;
 			}
+			if (!found)
+				hitInfo = default;
 			return found;
 		}
 
 		public static bool Linecast(Vector3 start, Vector3 end) =>
-			Raycast(start, end - start, out RaycastHit hit, (end - start).magnitude, -1);
+			Raycast(start, end - start, out _, (end - start).magnitude, -1);
 
 		/// <summary>Overlap of the two boxes on each axis (negative where they are apart).</summary>
 		static Vector3 Overlap(Bounds a, Bounds b)
