@@ -114,14 +114,19 @@ public class PhysicsTriggerTests : LevelTest {
 		Assert.Null(end.GetComponent<FixedJoint>());
 	}
 
-	[Fact]
-	public void TheSlidePushesThePlayerAlongUntilItLeaves() {
+	/// <summary>A slide zone from x 3 to 5 that the player runs into.</summary>
+	void SlideIn() {
 		Trigger<slideTarget>(new Vector3(4, 2, 0), new Vector3(2, 4, 2), s => {
 			s.perFrameAABBcheck = true;
 			s.endLookat = Point(10, 1);
 		});
 		Hold(0, A);
 		Until(() => Anim.GetBool("isSliding"), 2);
+	}
+
+	[Fact]
+	public void TheSlidePushesThePlayerAlongUntilItLeaves() {
+		SlideIn();
 		Assert.True(Control.overrideInput);
 		Hold(1);
 		Assert.True(Body.velocity.x > 0.3f && player.transform.forward.x > 0.8f);
@@ -133,12 +138,7 @@ public class PhysicsTriggerTests : LevelTest {
 
 	[Fact]
 	public void SpaceJumpsOutOfTheSlideWhichWaitsBeforeStartingAgain() {
-		Trigger<slideTarget>(new Vector3(4, 2, 0), new Vector3(2, 4, 2), s => {
-			s.perFrameAABBcheck = true;
-			s.endLookat = Point(10, 1);
-		});
-		Hold(0, A);
-		Until(() => Anim.GetBool("isSliding"), 2);
+		SlideIn();
 		Hold(0.6f);
 		Hold(0.1f, KeyCode.Space);
 		Assert.False(Control.overrideInput || Anim.GetBool("isSliding"));
