@@ -128,7 +128,7 @@ namespace UnityEngine
 			collisionPairs.Clear();
 		}
 
-		static IEnumerable<T> Active<T>() where T : Component =>
+		static List<T> Active<T>() where T : Component =>
 			Host.ActiveObjects().SelectMany(go => go.components.OfType<T>().Where(c => !c.destroyed)).ToList();
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) =>
@@ -215,7 +215,7 @@ namespace UnityEngine
 		internal static void Simulate()
 		{
 			float dt = Time.fixedDeltaTime;
-			List<Collider> colliders = Active<Collider>().ToList();
+			List<Collider> colliders = Active<Collider>();
 			List<FixedJoint> joints = Active<FixedJoint>().Where(j => j.rigidbody && j.connectedBody).ToList();
 
 			foreach (Rigidbody body in Active<Rigidbody>().Where(Moving))
