@@ -208,7 +208,7 @@ namespace UnityEngine
 		static bool Moving(Rigidbody body) => body && !body.isKinematic;
 
 		static bool Joined(List<FixedJoint> joints, Rigidbody a, Rigidbody b) =>
-			joints.Any(j => !j.enableCollision && j.connectedBody &&
+			joints.Any(j => !j.enableCollision &&
 				(j.rigidbody == a && j.connectedBody == b || j.rigidbody == b && j.connectedBody == a));
 
 		/// <summary>One fixed step: move, join, push out of solids, then trigger and collision messages.</summary>
@@ -258,7 +258,7 @@ namespace UnityEngine
 				}
 
 			var triggers = new HashSet<Pair>();
-			var collisions = new Dictionary<Pair, Vector3>();
+			var collisions = new Dictionary<Pair, ContactPoint>();
 			foreach (Collider a in colliders)
 				foreach (Collider b in colliders)
 				{
@@ -275,7 +275,12 @@ namespace UnityEngine
 							triggers.Add(new Pair(a, b));
 					}
 					else if ((Moving(ra) || Moving(rb)) && !Joined(joints, ra, rb))
-						collisions[new Pair(a, b)] = Normal(ba, bb, LeastAxis(overlap));
+					{
+						Vector3 point = Vector3.zero;
+						for (int i = 0; i < 3; i++)
+							point[i] = MathF.Max(ba.min[i], bb.min[i]) + overlap[i] / 2;
+						collisions[new Pair(a, b)] = new ContactPoint { point = point, normal = Normal(ba, bb, LeastAxis(overlap)) };
+					}
 				}
 
 			foreach (Pair p in triggers)
@@ -286,17 +291,13 @@ namespace UnityEngine
 				SendBoth(p, "OnTriggerExit", p.b, p.a);
 			triggerPairs = triggers;
 
-			foreach (KeyValuePair<Pair, Vector3> c in collisions)
+			foreach (KeyValuePair<Pair, ContactPoint> c in collisions)
 			{
 				Pair p = c.Key;
-				Bounds ba = p.a.bounds, bb = p.b.bounds;
-				Vector3 point = Vector3.zero;
-				for (int i = 0; i < 3; i++)
-					point[i] = (MathF.Max(ba.min[i], bb.min[i]) + MathF.Min(ba.max[i], bb.max[i])) / 2;
-				string message = collisionPairs.Contains(p) ? "OnCollisionStay" : "OnCollisionEnter";
-				SendBoth(p, message,
-					new Collision { gameObject = p.b.gameObject, contacts = new[] { new ContactPoint { point = point, normal = c.Value } } },
-					new Collision { gameObject = p.a.gameObject, contacts = new[] { new ContactPoint { point = point, normal = -c.Value } } });
+				ContactPoint contact = c.Value, reversed = new ContactPoint { point = contact.point, normal = -contact.normal };
+				SendBoth(p, collisionPairs.Contains(p) ? "OnCollisionStay" : "OnCollisionEnter",
+					new Collision { gameObject = p.b.gameObject, contacts = new[] { contact } },
+					new Collision { gameObject = p.a.gameObject, contacts = new[] { reversed } });
 			}
 			collisionPairs = new HashSet<Pair>(collisions.Keys);
 		}
