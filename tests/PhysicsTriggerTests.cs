@@ -166,24 +166,27 @@ public class PhysicsTriggerTests : LevelTest {
 		Assert.True(Anim.GetFloat("movementType") < 0.1f);
 	}
 
-	ziplineTarget Zipline() {
-		player.transform.position = new Vector3(2, 1, 0);
+	/// <summary>A line from x -5 * direction to x 5 * direction, the player below it at -2 * direction.</summary>
+	ziplineTarget Zipline(float direction = -1) {
+		player.transform.position = new Vector3(-2 * direction, 1, 0);
 		return Trigger<ziplineTarget>(new Vector3(0, 4, 0), new Vector3(10, 8, 2), z => {
 			z.perFrameAABBcheck = true;
-			z.lineStart = Point(5, 4);
-			z.lineEnd = Point(-5, 4);
+			z.lineStart = Point(-5 * direction, 4);
+			z.lineEnd = Point(5 * direction, 4);
 			z.attachPoint = Point(0, 0);
 			z.attachPoint.parent = z.transform;
 			z.ropePiece = new GameObject("Rope");
 		});
 	}
 
-	[Fact]
-	public void TheZiplineCarriesThePlayerToItsEnd() {
-		ziplineTarget zip = Zipline();
+	[Theory]
+	[InlineData(-1)]
+	[InlineData(1)]
+	public void TheZiplineCarriesThePlayerToItsEnd(float direction) {
+		ziplineTarget zip = Zipline(direction);
 		Assert.Equal(zip.lineStart.position, zip.ropePiece.transform.position);
 		Assert.Equal(10, zip.ropePiece.transform.localScale.y, 3);
-		Assert.Equal(-1, zip.ropePiece.transform.TransformDirection(Vector3.up).x, 3);
+		Assert.Equal(direction, zip.ropePiece.transform.TransformDirection(Vector3.up).x, 3);
 
 		Hold(0.5f, E);
 		Assert.False(Control.ziplineInput);
@@ -191,12 +194,12 @@ public class PhysicsTriggerTests : LevelTest {
 		Hold(0.02f, E);
 		Assert.True(Control.ziplineInput && Anim.GetBool("isZiplining"));
 		Assert.False(playerTrigger.allowTrigger);
-		Assert.Equal(new Vector3(2, 4, 0), zip.attachPoint.position);
+		Assert.Equal(new Vector3(-2 * direction, 4, 0), zip.attachPoint.position);
 
 		Hold(1);
 		Assert.True(Pos.y > 1.5f);
 		Until(() => !Control.ziplineInput, 5);
-		Assert.True(Pos.x < -3.5f);
+		Assert.True(Pos.x * direction > 3.5f);
 		Assert.True(playerTrigger.allowTrigger);
 		Assert.False(Anim.GetBool("isZiplining"));
 	}

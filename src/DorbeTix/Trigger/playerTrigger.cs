@@ -578,9 +578,8 @@ namespace DorbeTix.Trigger
 
 			// Both distance thresholds are fractions of the line's length, lineSize.
 			if (Mathf.Abs (Vector3.Distance (lineEnd.transform.position, attachPoint.transform.position)) > lineSize * dismountDistanceLeft) {
-				// The attach point moves along world -X regardless of which way lineStart and
-				// lineEnd run, and it uses the frame time.
-				attachPoint.transform.Translate (-Vector3.right * (playerVelocity + ziplineSpeed) * Time.deltaTime, Space.World);
+				// The attach point moves from lineStart toward lineEnd, using the frame time.
+				attachPoint.transform.Translate ((lineEnd.position - lineStart.position).normalized * (playerVelocity + ziplineSpeed) * Time.deltaTime, Space.World);
 			} else {
 				if (Mathf.Abs (Vector3.Distance (lineEnd.transform.position, character.transform.position - zipOffset)) 
 				    < lineSize * stopZiplineDistance) {
