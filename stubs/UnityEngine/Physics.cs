@@ -140,11 +140,11 @@ namespace UnityEngine
 		/// <summary>The nearest collider in the mask, triggers included, skipping any that contains the origin.</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
-			hitInfo = new RaycastHit { distance = maxDistance };
+			hitInfo = default;
 			Vector3 d = direction.normalized;
-			bool found = false;
 			if (d.sqrMagnitude == 0)
 				return false;
+			float nearest = maxDistance;
 			foreach (Collider c in Active<Collider>())
 			{
 				Bounds b = c.bounds;
@@ -170,16 +170,14 @@ namespace UnityEngine
 					}
 					far = MathF.Min(far, t2);
 				}
-				if (axis < 0 || near > far || near > hitInfo.distance)
+				if (axis < 0 || near > far || near > nearest)
 					continue;
 				Vector3 normal = Vector3.zero;
 				normal[axis] = d[axis] > 0 ? -1 : 1;
 				hitInfo = new RaycastHit { point = origin + d * near, normal = normal, distance = near, collider = c };
-				found = true;
+				nearest = near;
 			}
-			if (!found)
-				hitInfo = default;
-			return found;
+			return hitInfo.collider != null;
 		}
 
 		public static bool Linecast(Vector3 start, Vector3 end) =>
