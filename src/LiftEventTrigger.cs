@@ -60,8 +60,9 @@ public class LiftEventTrigger: MonoBehaviour {
 	void FixedUpdate() {
 		if (isInTrigger) {
 			// character is only set after the first stay, and isInTrigger is true only then, so it
-			// is never null here.
-			character.grounded = true;
+			// is never null here. A player still rising from its jump is not grounded yet.
+			if (!(character.jumping && character.rigidbody.velocity.y > 0))
+				character.grounded = true;
 			//Make sure that the platform doesn't exceed lower than the floor.
 			RaycastHit rayHit;
 			// The ray skips the layers in lMask, so the platform's own layers should be in that

@@ -141,6 +141,12 @@ public class LevelScriptTests : LevelTest {
 		Hold(2);
 		Assert.Equal(Vector3.zero, body.velocity);
 		Assert.InRange(body.position.y, 3, 3.1f);
+
+		player.transform.position = new Vector3(5, 4.3f, 0);
+		Hold(0.2f);
+		Hold(0.02f, KeyCode.Space);
+		Hold(0.1f);
+		Assert.True(player.jumping && Anim.GetBool("isJumping"));
 	}
 
 	static sheepPickupMove Sheep(float x) {

@@ -24,8 +24,9 @@ public class MovementTests : LevelTest {
 	}
 
 	[Fact]
-	public void SpaceJumpsAndThePlayerLandsAgain() {
+	public void SpaceJumpsOnceAndThePlayerLandsAgain() {
 		Hold(0.1f, KeyCode.Space);
+		Assert.InRange(Body.velocity.y, 7, 7.5f);
 		Hold(0.3f);
 		Assert.False(player.grounded);
 		Assert.True(Pos.y > 2);
@@ -35,6 +36,10 @@ public class MovementTests : LevelTest {
 		Assert.True(player.grounded);
 		Assert.False(Anim.GetBool("isJumping"));
 		Assert.InRange(Pos.y, 0.95f, 1.05f);
+
+		Hold(0.02f, KeyCode.Space);
+		Hold(0.38f);
+		Assert.True(Pos.y > 2 && player.jumping);
 	}
 
 	[Fact]

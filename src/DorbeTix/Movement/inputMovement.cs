@@ -165,8 +165,9 @@ namespace DorbeTix.Movement {
 			if (isDead)
 				return;
 		
-			// Calc if player is grounded in fixed to avoid odd collisions.
-			grounded = IsGrounded();
+			// Calc if player is grounded in fixed to avoid odd collisions. A body still rising from
+			// its jump is not grounded yet, so holding Space does not fire the jump again.
+			grounded = IsGrounded() && !(jumping && rigidbody.velocity.y > 0);
 		
 			// Skip control scripts if being overrided
 			if (overrideControl.overrideInput || overrideControl.ziplineInput) {
