@@ -24,6 +24,14 @@ public class sheepPickupMove: MonoBehaviour {
 		boundRend = GetComponentInChildren<Renderer> ();
 	}
 
+	/// <summary>
+	/// A carried sheep that goes with its carrier or its level frees the shared flag.
+	/// </summary>
+	void OnDestroy() {
+		if (isSheepAttached)
+			hasSheepAttached = false;
+	}
+
 	void OnTriggerStay(Collider collider) {
 		
 		if(collider.name == "Player") {

@@ -173,6 +173,15 @@ public class LevelScriptTests : LevelTest {
 		Assert.False(carried.isSheepAttached || carried.animate.GetBool("sheepAttached"));
 		Assert.Null(carried.transform.parent);
 		Assert.InRange(Vector3.Distance(new Vector3(Pos.x, 0, 0), carried.transform.position), 0, 0.05f);
+
+		Hold(0.1f);
+		Hold(0.1f, E);
+		Assert.True(carried.isSheepAttached);
+		Object.Destroy(player.gameObject);
+		Level.Player(new Vector3(0, 1, 0));
+		Hold(0.1f);
+		Hold(0.1f, E);
+		Assert.True((carried == one ? two : one).isSheepAttached);
 	}
 
 	[Fact]

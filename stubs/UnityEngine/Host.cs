@@ -160,7 +160,7 @@ namespace UnityEngine
 				destroys.Add((obj, Now + time));
 		}
 
-		/// <summary>A GameObject goes with its children, its scripts' Invokes and coroutines; a component goes alone.</summary>
+		/// <summary>A GameObject goes with its children, its scripts' Invokes and coroutines, and its scripts get OnDestroy; a component goes alone.</summary>
 		static void DestroyNow(Object obj)
 		{
 			if (!obj)
@@ -176,7 +176,11 @@ namespace UnityEngine
 				DestroyNow(child.gameObject);
 			go.transform.parent = null;
 			foreach (Component part in go.components)
+			{
 				part.destroyed = true;
+				if (part is MonoBehaviour b && b.awoken)
+					Call(b, "OnDestroy");
+			}
 			objects.Remove(go);
 			invokes.RemoveAll(call => call.owner.gameObject == go);
 			routines.RemoveAll(r => r.owner.gameObject == go);
