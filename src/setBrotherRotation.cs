@@ -19,8 +19,8 @@ public class setBrotherRotation: brotherMoveTrigger {
 	/// <param name="collider">Collider.</param>
 	public override void executeColliderFunction(Collider collider)
 	{
-		// aiMovement rebuilds direction from virtualJoystickAxis every frame and never turns by
-		// itself, so the companion is turned to face that side here.
+		// aiMovement rebuilds direction from virtualJoystickAxis every frame and turns only toward
+		// a non-zero axis, so the companion is turned to face that side here.
 		brotherMovement.direction = rotateLeft ? Vector3.left : Vector3.right;
 		brotherMovement.transform.rotation = Quaternion.LookRotation(brotherMovement.direction);
 	}

@@ -27,7 +27,7 @@ public class LevelScriptTests : LevelTest {
 		Animator anim = brother.charAnimate.animate;
 		brother.virtualJoystickAxis = -1;
 		Hold(1);
-		Assert.True(brother.transform.position.x < 7);
+		Assert.True(brother.transform.position.x < 7 && brother.transform.forward.x < -0.9f);
 		Assert.Equal(2, anim.GetFloat("moveSpeed"));
 		brother.virtualJoystickAxis = 1;
 		Hold(1);

@@ -20,6 +20,7 @@ namespace DorbeTix.Movement {
 				
 				curAccel = (!running ? walkSpeed : runSpeed) * accel;
 				curDecel = decel;
+				curRotateSpeed = rotateSpeed;
 				
 				// jumping stays true until 0.5 seconds after the jump, even if the companion is
 				// already grounded.
@@ -30,9 +31,11 @@ namespace DorbeTix.Movement {
 			} else {
 				curAccel = (!running ? walkSpeed : runSpeed) * (airAccel);
 				curDecel = airDecel;				
+				curRotateSpeed = airRotateSpeed;
 			}
 
-			// Rebuilt from the axis every frame; setBrotherRotation turns the companion itself.
+			// Rebuilt from the axis every frame, and the companion turns toward it; with the axis at 0
+			// it keeps the side setBrotherRotation turned it to.
 			direction = Vector3.right * virtualJoystickAxis;
 
 			moveDirection = transform.position + direction;
