@@ -146,13 +146,13 @@ namespace DorbeTix.Trigger
 				}
 				
 				// Both timers count from startHangTime. With the defaults (0.75 and 1), the exit
-				// fires first, so the pull-up below only runs when delayClimbHangTime is smaller.
+				// fires first, so the pull-up below only runs when delayClimbHangTime is smaller,
+				// and never in the call that ends the climb.
 				if((Time.timeSinceLevelLoad - startHangTime) > exitClimbTime)
 				{
 					endClimbAnimationState();
 				}
-				
-				if((Time.timeSinceLevelLoad - startHangTime) > delayClimbHangTime)
+				else if((Time.timeSinceLevelLoad - startHangTime) > delayClimbHangTime)
 				{
 						RaycastHit hit;
 						Vector3 forward = character.transform.TransformDirection(Vector3.forward);
