@@ -8,7 +8,7 @@ namespace DorbeTix.Movement {
 
 		//virtualJoystickAxis = a virtual float position to control the character.
 
-		float lastJumptTime = 0;
+		float jumpEndTime = 0;
 		public bool aiDoJump = false;
 		
 		public float virtualJoystickAxis = 0;
@@ -24,7 +24,7 @@ namespace DorbeTix.Movement {
 				
 				// jumping stays true until 0.5 seconds after the jump, even if the companion is
 				// already grounded.
-				if(jumping && lastJumptTime - Time.timeSinceLevelLoad < 0) {
+				if(jumping && jumpEndTime - Time.timeSinceLevelLoad < 0) {
 					jumping = false;
 				}
 				
@@ -45,7 +45,7 @@ namespace DorbeTix.Movement {
 				Jump();	
 				jumping = true;
 				// Example: a jump at 10 seconds leaves jumping set until 10.5 seconds.
-				lastJumptTime = Time.timeSinceLevelLoad + .5f;
+				jumpEndTime = Time.timeSinceLevelLoad + .5f;
 				aiDoJump = false;
 			} 
 

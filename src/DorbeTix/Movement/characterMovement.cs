@@ -143,9 +143,9 @@ namespace DorbeTix.Movement {
 			Vector3 accelVel = destination - transform.position;
 			// This is a squared distance, so stopDistance here is compared as a squared length
 			// (0.7 means about 0.84 units).
-			float distanceToTarget = accelVel.sqrMagnitude;
+			float sqrDistanceToTarget = accelVel.sqrMagnitude;
 		
-			if (distanceToTarget <= stopDistance)
+			if (sqrDistanceToTarget <= stopDistance)
 				return true;
 			
 			transform.Translate(accelVel.normalized * acceleration * Time.deltaTime, Space.World);

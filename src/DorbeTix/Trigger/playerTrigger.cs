@@ -156,10 +156,10 @@ namespace DorbeTix.Trigger
 
 			//the character will flip automatically, so we need to flip the swinging animation too
 			//to match the direction that the character is rotated.
-			Vector3 triggerRot = character.rigidbody.velocity.normalized;
+			Vector3 velocityDirection = character.rigidbody.velocity.normalized;
 			// Rounding the x of the normalized velocity gives -1, 0 or 1, and multiplying by the
 			// look direction makes the sign relative to facing.
-			float swingSide = Mathf.Round (triggerRot.x) * lookDirection.x;
+			float swingSide = Mathf.Round (velocityDirection.x) * lookDirection.x;
 
 			// Nearly vertical motion rounds to 0, so the previous side is kept.
 			if (swingSide == 0) {
@@ -274,10 +274,10 @@ namespace DorbeTix.Trigger
 			character.RotateToDirection (endLookat.position, character.rotateSpeed * 4, true);
 			// The slide follows the trigger's local right axis, so rotating the trigger changes
 			// the slide direction.
-			Vector3 triggerForward = transform.TransformDirection (Vector3.right);
+			Vector3 triggerRight = transform.TransformDirection (Vector3.right);
 
 			//the character is sliding in this direction.
-			character.rigidbody.velocity += slideSpeed * triggerForward * Time.fixedDeltaTime;
+			character.rigidbody.velocity += slideSpeed * triggerRight * Time.fixedDeltaTime;
 
 			//Slide the character at a constant speed until they reach the target.
 			//Break out of slide if the player jumps.
@@ -700,10 +700,10 @@ namespace DorbeTix.Trigger
 
 			// The projection parameter is not clamped, so a point past either end projects beyond
 			// the segment.
-			float dist = apAB / abSquared;
+			float projection = apAB / abSquared;
 			
-			// Example: A at (0,0), B at (4,0) and P at (1,3) give dist 0.25 and the point (1,0).
-			Vector3 finalPoint = A + AB * dist;
+			// Example: A at (0,0), B at (4,0) and P at (1,3) give projection 0.25 and the point (1,0).
+			Vector3 finalPoint = A + AB * projection;
 			return finalPoint;
 		}
 

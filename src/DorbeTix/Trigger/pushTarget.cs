@@ -8,7 +8,7 @@ namespace DorbeTix.Trigger
 		/// <summary>
 		/// Used as a float multiplier: -1 for a left-side trigger, 1 otherwise.
 		/// </summary>
-		private float isInverted;
+		private float sideSign;
 		private float initialDrag;
 		private float initialMass;
 		/// <summary>
@@ -28,7 +28,7 @@ namespace DorbeTix.Trigger
 
 		private void Awake()
 		{
-			isInverted = (leftSideTrigger) ? -1 : 1;
+			sideSign = (leftSideTrigger) ? -1 : 1;
 			// The parent's mass and drag are stored so the temporary values of 5 can be restored
 			// later.
 			initialMass = transform.parent.rigidbody.mass;
@@ -72,11 +72,11 @@ namespace DorbeTix.Trigger
 		{
 			if(!isKicking)
 			{
-				// A gives 1 and D gives -1. Multiplied by isInverted, this becomes a direction
+				// A gives 1 and D gives -1. Multiplied by sideSign, this becomes a direction
 				// relative to the object.
 				float pushMove = ( (Input.GetKey(KeyCode.A)) ? 1 : 0) -  ( (Input.GetKey(KeyCode.D)) ? 1 : 0);
 			
-				if(pushMove * isInverted == -1)
+				if(pushMove * sideSign == -1)
 				{
 					Vector3 forwardColl = (leftSideTrigger) ? Vector3.right*0.75f: Vector3.left*0.75f;
 
@@ -96,7 +96,7 @@ namespace DorbeTix.Trigger
 					input.overrideInput = false;
 				}
 
-				float newSpeed = Mathf.Lerp(character.charAnimate.animate.GetFloat("pushPullSpeed"), pushMove*isInverted, 0.25f);
+				float newSpeed = Mathf.Lerp(character.charAnimate.animate.GetFloat("pushPullSpeed"), pushMove*sideSign, 0.25f);
 			
 				character.charAnimate.animate.SetFloat("pushPullSpeed", newSpeed);
 			}
@@ -114,9 +114,9 @@ namespace DorbeTix.Trigger
 
 			isPushing = true;
 			
-			// Places the player 0.7 to the side of the trigger: left of it when isInverted is 1,
+			// Places the player 0.7 to the side of the trigger: left of it when sideSign is 1,
 			// right of it when -1.
-			character.transform.position = new Vector3(transform.position.x - (0.7f*isInverted), character.transform.position.y, character.transform.position.z);
+			character.transform.position = new Vector3(transform.position.x - (0.7f*sideSign), character.transform.position.y, character.transform.position.z);
 			
 			input.pushPullInput = true;
 			
