@@ -703,8 +703,7 @@ namespace DorbeTix.Trigger
 			float projection = apAB / abSquared;
 			
 			// Example: A at (0,0), B at (4,0) and P at (1,3) give projection 0.25 and the point (1,0).
-			Vector3 finalPoint = A + AB * projection;
-			return finalPoint;
+			return A + AB * projection;
 		}
 
 		/// <summary>
@@ -721,8 +720,7 @@ namespace DorbeTix.Trigger
 			ropePiece.transform.LookAt(lineEnd);
 			ropePiece.transform.Rotate(new Vector3(90, 0, 0));
 			
-			Vector3 ropeInbetween = new Vector3 (1, Vector3.Distance (lineStart.position, lineEnd.position), 1);
-			ropePiece.transform.localScale = ropeInbetween;
+			ropePiece.transform.localScale = new Vector3 (1, lineSize, 1);
 		}
 	}
 }
