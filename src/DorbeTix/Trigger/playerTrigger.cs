@@ -449,7 +449,7 @@ namespace DorbeTix.Trigger
 
 	/// <summary>
 	/// Zipline zone: holding E attaches the player to a point on the line between lineStart and
-	/// lineEnd, moves that point along world -X, and releases the player near lineEnd.
+	/// lineEnd, moves that point toward lineEnd, and releases the player near lineEnd.
 	/// </summary>
 	public class ziplineTarget : playerTrigger
 	{
