@@ -70,7 +70,7 @@ public class sheepPickupMove: MonoBehaviour {
 		
 		// The ray ignores maskLayer so it skips the player and the sheep and lands on the ground
 		// up to 50 units below.
-		RaycastHit rayHit = new RaycastHit();
+		RaycastHit rayHit;
 		
 		if (Physics.Raycast (transform.position, -Vector3.up, out rayHit, 50, ~maskLayer)) {
 			transform.position = rayHit.point;

@@ -34,7 +34,7 @@ namespace DorbeTix.Movement {
 						// and Shift walks.
 						running = !(Input.GetKey(KeyCode.LeftShift) && moveAxisHorizontal != 0);
 						if (!running) 
-							running = (Input.GetKey(KeyCode.A) && Input.GetKey(KeyCode.D)) ? true : false;
+							running = Input.GetKey(KeyCode.A) && Input.GetKey(KeyCode.D);
 					}
 					else running = false;
 				
@@ -54,7 +54,7 @@ namespace DorbeTix.Movement {
 					// Landing after a fall logs damage from air time unless avoidFallDamage was
 					// set during the fall.
 					if (falling && !avoidFallDamage)
-						Debug.Log("Damage applied to character(" + gameObject.name.ToString() + ") from Falling: " + calculateFallDamage());
+						Debug.Log("Damage applied to character(" + gameObject.name + ") from Falling: " + calculateFallDamage());
 					avoidFallDamage = falling = false;
 				
 					// Reset the air counter

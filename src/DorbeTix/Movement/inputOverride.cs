@@ -7,7 +7,7 @@ namespace DorbeTix.Movement {
 
 		public void SetOverrideClimbing (int state) {
 			// Only 1 enables climbing override. Any other value releases it.
-			overrideInput = state == 1 ? true : false;
+			overrideInput = state == 1;
 			anim.animate.SetBool("isClimbing", overrideInput);
 		}
 	}
