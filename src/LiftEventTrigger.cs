@@ -27,7 +27,7 @@ public class LiftEventTrigger: MonoBehaviour {
 	/// </summary>
 	public float moveBackDelay = 1.5f;
 	
-	private float lastMoveDelay = -1;
+	private float moveBackTime = -1;
 
 	void OnTriggerStay(Collider collider) {
 
@@ -43,7 +43,7 @@ public class LiftEventTrigger: MonoBehaviour {
 		// stay to report that the player has left.
 		wasInTrigger = false;
 		isInTrigger = true;
-		lastMoveDelay = -1;
+		moveBackTime = -1;
 	}
 
 	/// <summary>
@@ -76,12 +76,12 @@ public class LiftEventTrigger: MonoBehaviour {
 		} else {
 
 			// -1 means no return is pending; each stay resets it so the delay starts over.
-			if (lastMoveDelay == -1)
+			if (moveBackTime == -1)
 			{
-				lastMoveDelay = Time.timeSinceLevelLoad + moveBackDelay;
+				moveBackTime = Time.timeSinceLevelLoad + moveBackDelay;
 			}
 
-			if (Time.timeSinceLevelLoad - lastMoveDelay < 0) {
+			if (Time.timeSinceLevelLoad - moveBackTime < 0) {
 				return;
 			}
 
